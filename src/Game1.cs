@@ -268,7 +268,7 @@ namespace GALVEVEL
                 SpriteSortMode.Immediate, // sprite draw ordering
                 BlendState.NonPremultiplied, // blending state of pixel shader
                 SamplerState.PointClamp,    // sampler state of texture pixel shader
-                DepthStencilState.Default,   // depth and stencil buffers state
+                DepthStencilState.None,   // depth and stencil buffers state
                 RasterizerState.CullCounterClockwise, // culling and fill mode
                 null, // effect : ordinary 3d effctes like fog/lighting
                 Game1.Camera.getTransformation() //matrix with camera2davm transformations
