@@ -73,12 +73,15 @@ namespace GALVEVEL.Tests
         public static List<Keys> KeysDown =>
             (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
+        // the time of one fixed step
+        public static readonly GameTime Frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
+
         // one Player update with these keys down, and those of the last call the frame before
         public void Press(params Keys[] keys)
         {
             game.pkbs = game.kbs;
             game.kbs = new KeyboardState(keys);
-            game.player.CustomUpdate(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)), default, default);
+            game.player.CustomUpdate(Frame, default, default);
         }
 
         public void Dispose()

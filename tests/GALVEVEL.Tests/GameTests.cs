@@ -85,7 +85,8 @@ namespace GALVEVEL.Tests
             Play<T>(new Vector2(128, 0));
             int[] cells = game.CurrentLevel.Grid_Collision.Cast<int>().ToArray();
             int cols = game.CurrentLevel.Grid_Collision.GetLength(1);
-            int row = Array.IndexOf(cells, code) / cols, col = Array.IndexOf(cells, code) % cols;
+            int cell = Array.IndexOf(cells, code);
+            int row = cell / cols, col = cell % cols;
             // 2 to 4 carry the player's right foot, 5 to 7 its left
             player.position = new Vector2(code <= 4 ? col * 64 + 32 - player.WIDTH : col * 64 + 32, row * 64 - 200);
             for (int i = 0; i < 30; i++)
@@ -233,7 +234,7 @@ namespace GALVEVEL.Tests
             Enemy guard = game.enemies[0];
             Assert.True(guard.alive);
             player.position = guard.position + new Vector2(20, -16);
-            guard.CustomUpdate(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+            guard.CustomUpdate(GameFixture.Frame);
             Assert.Equal(new Vector2(128, 640), player.position);
         });
 
@@ -256,13 +257,12 @@ namespace GALVEVEL.Tests
         [Fact]
         public void A_guard_turns_at_a_wall_and_at_the_end_of_its_ground() => fixture.Run(() =>
         {
-            var frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
             Play<Level3>(new Vector2(128, 640));
             Enemy guard = game.enemies[0];
             guard.position.X = 15 * 64 + 4;   // walking left to the step at column 14
             guard.velocity = -3;
             for (int i = 0; i < 10; i++)
-                guard.CustomUpdate(frame);
+                guard.CustomUpdate(GameFixture.Frame);
             Assert.True(guard.velocity > 0);
             Assert.True(guard.position.X >= 15 * 64);
 
@@ -271,7 +271,7 @@ namespace GALVEVEL.Tests
             guard.position = new Vector2(9 * 64 - 70, 11 * 64 - 50);   // walking right to the pit at column 10
             guard.velocity = 3;
             for (int i = 0; i < 40; i++)
-                guard.CustomUpdate(frame);
+                guard.CustomUpdate(GameFixture.Frame);
             Assert.True(guard.velocity < 0);
             Assert.True(guard.position.X + guard.WIDTH <= 10 * 64);
         });
