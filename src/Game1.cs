@@ -165,6 +165,7 @@ namespace GALVEVEL
                     fadeNewPosition = new Vector2(384, 2176);
                     this.ChangeLevel<Level1>(new Vector2(384, 2176));
                     gamestate = "title";
+                    CurrentMusic = soundBank.GetCue("levelMusic");   // a new cue: the win screen stopped the last one
                     titleCounter = -100;
                     titleVelocity = 1;
                 }

@@ -356,7 +356,7 @@ namespace GALVEVEL
                                             velocity = Vector2.Zero;
                                         }
                                     }
-                                    else if (masterDirection == 1)
+                                    else if (position.X < col * Game1.TileSize && masterDirection == 1)
                                     {
                                         position.X = col * Game1.TileSize - WIDTH;
 
@@ -447,8 +447,8 @@ namespace GALVEVEL
 
                 // JUMPING !!!
 
-                if ((gps.Buttons.A == ButtonState.Pressed && pgps.Buttons.A == ButtonState.Released) ||
-                    (game.kbs.IsKeyDown(game.JUMP) && game.pkbs.IsKeyUp(game.JUMP) && ((onGround) || canDoubleJump && hasDoubleJump) && !game.canPressA))
+                if (((gps.Buttons.A == ButtonState.Pressed && pgps.Buttons.A == ButtonState.Released) ||
+                    (game.kbs.IsKeyDown(game.JUMP) && game.pkbs.IsKeyUp(game.JUMP) && !game.canPressA)) && ((onGround) || canDoubleJump && hasDoubleJump))
                 {
                     velocity.Y = -22;
                     if(!onGround)canDoubleJump = false;
@@ -517,8 +517,8 @@ namespace GALVEVEL
 
                 // DASHING !!!
 
-                if ((gps.Buttons.Y == ButtonState.Pressed && pgps.Buttons.Y == ButtonState.Released) ||
-                    (game.kbs.IsKeyDown(game.DASH) && game.pkbs.IsKeyUp(game.DASH) && canDash && dashingtimer > 500 && hasDash))
+                if (((gps.Buttons.Y == ButtonState.Pressed && pgps.Buttons.Y == ButtonState.Released) ||
+                    (game.kbs.IsKeyDown(game.DASH) && game.pkbs.IsKeyUp(game.DASH))) && canDash && dashingtimer > 500 && hasDash)
                 {
                     dashingtimer = 0;
                     game.soundBank.PlayCue("dash");

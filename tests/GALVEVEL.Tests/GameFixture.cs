@@ -77,11 +77,14 @@ namespace GALVEVEL.Tests
         public static readonly GameTime Frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
 
         // one Player update with these keys down, and those of the last call the frame before
-        public void Press(params Keys[] keys)
+        public void Press(params Keys[] keys) => Press(0, keys);
+
+        // the same, with these pad buttons just pressed
+        public void Press(Buttons buttons, params Keys[] keys)
         {
             game.pkbs = game.kbs;
             game.kbs = new KeyboardState(keys);
-            game.player.CustomUpdate(Frame, default, default);
+            game.player.CustomUpdate(Frame, new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, buttons), default);
         }
 
         public void Dispose()

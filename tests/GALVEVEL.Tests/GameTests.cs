@@ -68,7 +68,9 @@ namespace GALVEVEL.Tests
             Assert.Equal(-22, player.velocity.Y);
             fixture.Press();
             fixture.Press(Keys.Z);
-            Assert.True(player.velocity.Y > -22);   // no jump in the air
+            Assert.True(player.velocity.Y > -21.5f);   // no jump in the air
+            fixture.Press(Buttons.A);
+            Assert.True(player.velocity.Y > -21.5f);   // nor with the pad
 
             player.hasDoubleJump = true;
             fixture.Press();
@@ -76,7 +78,7 @@ namespace GALVEVEL.Tests
             Assert.Equal(-22 + 0.5f, player.velocity.Y);   // jumps again, gravity already on it
             fixture.Press();
             fixture.Press(Keys.Z);
-            Assert.True(player.velocity.Y > -22);   // only once
+            Assert.True(player.velocity.Y > -21.5f);   // only once
         });
 
         // the player dropped onto the first cell of a slope code in level T, where its foot meets the slope's middle
@@ -143,6 +145,7 @@ namespace GALVEVEL.Tests
                 fixture.Press();
             float x = player.position.X;
             fixture.Press(Keys.X);
+            fixture.Press(Buttons.Y);
             for (int i = 0; i < 20; i++)
                 fixture.Press();
             Assert.Equal(x, player.position.X);
@@ -298,6 +301,11 @@ namespace GALVEVEL.Tests
                 fixture.Press();
                 Assert.NotEqual(8 * 64, player.position.Y);
             }
+
+            player.position = new Vector2(13 * 64, 8 * 64 + 20);   // rising beside the ledge, on its right
+            player.velocity = new Vector2(-6, -10);
+            fixture.Press(Keys.Right);   // turning right while still moving left into the wall
+            Assert.Equal(13 * 64, player.position.X);
         });
 
         [Fact]
