@@ -35,7 +35,7 @@ namespace GALVEVEL
         public float health = 1000;
         public float mana = 1000;
         float magicTimer = 0;
-        Color magicColour = (Color)Color.Black;
+        Color magicColour = Color.Black;
         bool canDash = false, canDoubleJump = false;
         public bool hasDoubleJump = false, hasDash = false;
         bool DASHING = false;
@@ -58,8 +58,8 @@ namespace GALVEVEL
         {
             float GROUND_FRICTION = 0.5f;
 
-            dashingtimer += (float)gameTime.ElapsedGameTime.Milliseconds;
-            animTimer += (float) gameTime.ElapsedGameTime.Milliseconds;
+            dashingtimer += gameTime.ElapsedGameTime.Milliseconds;
+            animTimer += gameTime.ElapsedGameTime.Milliseconds;
             if (animTimer > 90) {
                 animTimer = 0;
                 frame++;
@@ -151,7 +151,7 @@ namespace GALVEVEL
 
                 if (magicTimer > 0)
                 {
-                    magicTimer -= (float)gameTime.ElapsedGameTime.Milliseconds;
+                    magicTimer -= gameTime.ElapsedGameTime.Milliseconds;
                 }
 
                 if (mana < MAXmana) mana += 0.2f;
