@@ -279,14 +279,14 @@ namespace GALVEVEL
             // hazard tiles, and would end up being weirdly positioned if it did)
             
             // Backmost drawn (distance from camera): bg-3: branches (at bottom of map only)
-            float xratio = (Camera.FinalPosition.X - 640f) / ((CurrentLevel.Grid_Collision.GetLength(1) * 64) - 640);
+            float xratio = (Camera.FinalPosition.X - 640f) / ((CurrentLevel.Grid_Collision.GetLength(1) * TileSize) - 640);
             int xOffset = (int)(Camera.FinalPosition.X - 640f - 500 * xratio);
             
             // don't wanna show the background artifacts at the left edge.
             if (xOffset < (Camera.FinalPosition.X - 940f))
                 xOffset = (int)Camera.FinalPosition.X - 940;
 
-            float yratio = (Camera.FinalPosition.Y - 310f) / (CurrentLevel.Grid_Collision.GetLength(0) * 64 - 310);
+            float yratio = (Camera.FinalPosition.Y - 310f) / (CurrentLevel.Grid_Collision.GetLength(0) * TileSize - 310);
             int yOffset = (int)(Camera.FinalPosition.Y - 310f - 500 * yratio);
 
             if (yOffset > Camera.FinalPosition.Y - 300f)
@@ -297,10 +297,10 @@ namespace GALVEVEL
                 Color.White);
             
             // Bg-2: solid deep forest primary color
-            xratio = (Camera.FinalPosition.X - 640f) / ((CurrentLevel.Grid_Collision.GetLength(1) * 64) - 640);
+            xratio = (Camera.FinalPosition.X - 640f) / ((CurrentLevel.Grid_Collision.GetLength(1) * TileSize) - 640);
             xOffset = (int)(Camera.FinalPosition.X - 640f - 1500 * xratio);
 
-            yratio = (Camera.FinalPosition.Y - 310f) / (CurrentLevel.Grid_Collision.GetLength(0) * 64 - 310);
+            yratio = (Camera.FinalPosition.Y - 310f) / (CurrentLevel.Grid_Collision.GetLength(0) * TileSize - 310);
             yOffset = (int)(Camera.FinalPosition.Y - 310f - 700*yratio);
             //always drawn at least twice so that the entire screen is covered,
             //but also because of parallax scroll it needs to be drawn three times

@@ -98,7 +98,7 @@ namespace GALVEVEL
                 }
             }
             else if (attacking && frame == 2) { // attacking colision detection
-                Rectangle playerRect = new Rectangle((int)position.X, (int)position.Y, 32, 130);
+                Rectangle playerRect = new Rectangle((int)position.X, (int)position.Y, WIDTH, HEIGHT);
                 for (int i = 0; i < 10; i++) {
                     if (game.enemies[i].alive) {
                         Rectangle enemyRect = new Rectangle((int)game.enemies[i].position.X - 100, (int)game.enemies[i].position.Y - 100, 210, 200);
@@ -231,14 +231,14 @@ namespace GALVEVEL
                                     #region angled blocks
                                     else if (game.CurrentLevel.Grid_Collision[row, col] == 2 && gridRect.Intersects(new Rectangle((int)position.X + WIDTH - 2, (int)position.Y + HEIGHT - 20, 2, 20)))
                                     {
-                                        if (position.Y + HEIGHT > row * Game1.TileSize + 64 - ((position.X + WIDTH) - col * Game1.TileSize) * 0.5f)
+                                        if (position.Y + HEIGHT > row * Game1.TileSize + Game1.TileSize - ((position.X + WIDTH) - col * Game1.TileSize) * 0.5f)
                                         {
                                             onGround = true;
                                             velocity.Y = 4;
                                             canDash = true;
                                             canDoubleJump = true;
 
-                                            position.Y = row * Game1.TileSize + 64 - ((position.X + WIDTH) - col * Game1.TileSize) * 0.5f - HEIGHT;
+                                            position.Y = row * Game1.TileSize + Game1.TileSize - ((position.X + WIDTH) - col * Game1.TileSize) * 0.5f - HEIGHT;
                                         }
                                     }
                                     else if (game.CurrentLevel.Grid_Collision[row, col] == 3 && gridRect.Intersects(new Rectangle((int)position.X + WIDTH - 2, (int)position.Y + HEIGHT - 20, 2, 20)))
@@ -255,14 +255,14 @@ namespace GALVEVEL
                                     }
                                     else if (game.CurrentLevel.Grid_Collision[row, col] == 4 && gridRect.Intersects(new Rectangle((int)position.X + WIDTH - 2, (int)position.Y + HEIGHT - 20, 2, 20)))
                                     {
-                                        if (position.Y + HEIGHT > row * Game1.TileSize + (col * Game1.TileSize + 64 - (position.X + WIDTH)))
+                                        if (position.Y + HEIGHT > row * Game1.TileSize + (col * Game1.TileSize + Game1.TileSize - (position.X + WIDTH)))
                                         {
                                             onGround = true;
                                             velocity.Y = 4;
                                             canDash = true;
                                             canDoubleJump = true;
 
-                                            position.Y = row * Game1.TileSize + (col * Game1.TileSize + 64 - (position.X + WIDTH)) - HEIGHT;
+                                            position.Y = row * Game1.TileSize + (col * Game1.TileSize + Game1.TileSize - (position.X + WIDTH)) - HEIGHT;
                                         }
                                     }
                                     else if (game.CurrentLevel.Grid_Collision[row, col] == 5 && gridRect.Intersects(new Rectangle((int)position.X, (int)position.Y + HEIGHT - 20, 2, 20)))
@@ -279,7 +279,7 @@ namespace GALVEVEL
                                     }
                                     else if (game.CurrentLevel.Grid_Collision[row, col] == 6 && gridRect.Intersects(new Rectangle((int)position.X, (int)position.Y + HEIGHT - 20, 2, 20)))
                                     {
-                                        if (position.Y + HEIGHT > row * Game1.TileSize + 32 - ((col * Game1.TileSize + 64 - (position.X)) * 0.5f))
+                                        if (position.Y + HEIGHT > row * Game1.TileSize + 32 - ((col * Game1.TileSize + Game1.TileSize - (position.X)) * 0.5f))
                                         {
                                             onGround = true;
                                             velocity.Y = 4;
@@ -287,12 +287,12 @@ namespace GALVEVEL
                                             canDoubleJump = true;
 
 
-                                            position.Y = row * Game1.TileSize + 32 - ((col * Game1.TileSize + 64 - (position.X)) * 0.5f) - HEIGHT;
+                                            position.Y = row * Game1.TileSize + 32 - ((col * Game1.TileSize + Game1.TileSize - (position.X)) * 0.5f) - HEIGHT;
                                         }
                                     }
                                     else if (game.CurrentLevel.Grid_Collision[row, col] == 7 && gridRect.Intersects(new Rectangle((int)position.X, (int)position.Y + HEIGHT - 20, 2, 20)))
                                     {
-                                        if (position.Y + HEIGHT > row * Game1.TileSize + 64 - ((col * Game1.TileSize + 64 - (position.X)) * 0.5f))
+                                        if (position.Y + HEIGHT > row * Game1.TileSize + Game1.TileSize - ((col * Game1.TileSize + Game1.TileSize - (position.X)) * 0.5f))
                                         {
                                             onGround = true;
                                             velocity.Y = 4;
@@ -300,7 +300,7 @@ namespace GALVEVEL
                                             canDoubleJump = true;
 
 
-                                            position.Y = row * Game1.TileSize + 64 - ((col * Game1.TileSize + 64 - (position.X)) * 0.5f) - HEIGHT;
+                                            position.Y = row * Game1.TileSize + Game1.TileSize - ((col * Game1.TileSize + Game1.TileSize - (position.X)) * 0.5f) - HEIGHT;
                                         }
                                     }
                                      #endregion
@@ -375,9 +375,9 @@ namespace GALVEVEL
                                 #region Angled horiz square
                                 else if (game.CurrentLevel.Grid_Collision[row, col] == 2 && gridRect.Intersects(new Rectangle((int)position.X + WIDTH - 2, (int)position.Y + HEIGHT - 20, 2, 20)))
                                 {
-                                    if (position.Y + HEIGHT > row * Game1.TileSize + 64 - ((position.X + WIDTH) - col * Game1.TileSize) * 0.5f)
+                                    if (position.Y + HEIGHT > row * Game1.TileSize + Game1.TileSize - ((position.X + WIDTH) - col * Game1.TileSize) * 0.5f)
                                     {
-                                        position.Y = row * Game1.TileSize + 64 - ((position.X + WIDTH) - col * Game1.TileSize) * 0.5f - HEIGHT;
+                                        position.Y = row * Game1.TileSize + Game1.TileSize - ((position.X + WIDTH) - col * Game1.TileSize) * 0.5f - HEIGHT;
                                     }
                                 }
                                 else if (game.CurrentLevel.Grid_Collision[row, col] == 3 && gridRect.Intersects(new Rectangle((int)position.X + WIDTH - 2, (int)position.Y + HEIGHT - 20, 2, 20)))
@@ -389,9 +389,9 @@ namespace GALVEVEL
                                 }
                                 else if (game.CurrentLevel.Grid_Collision[row, col] == 4 && gridRect.Intersects(new Rectangle((int)position.X + WIDTH - 2, (int)position.Y + HEIGHT - 20, 2, 20)))
                                 {
-                                    if (position.Y + HEIGHT > row * Game1.TileSize + (col * Game1.TileSize + 64 - (position.X + WIDTH)))
+                                    if (position.Y + HEIGHT > row * Game1.TileSize + (col * Game1.TileSize + Game1.TileSize - (position.X + WIDTH)))
                                     {
-                                        position.Y = row * Game1.TileSize + (col * Game1.TileSize + 64 - (position.X + WIDTH)) - HEIGHT;
+                                        position.Y = row * Game1.TileSize + (col * Game1.TileSize + Game1.TileSize - (position.X + WIDTH)) - HEIGHT;
                                     }
                                 }
                                 else if (game.CurrentLevel.Grid_Collision[row, col] == 5 && gridRect.Intersects(new Rectangle((int)position.X, (int)position.Y + HEIGHT - 20, 2, 20)))
@@ -403,16 +403,16 @@ namespace GALVEVEL
                                 }
                                 else if (game.CurrentLevel.Grid_Collision[row, col] == 6 && gridRect.Intersects(new Rectangle((int)position.X, (int)position.Y + HEIGHT - 20, 2, 20)))
                                 {
-                                    if (position.Y + HEIGHT > row * Game1.TileSize + 32 - ((col * Game1.TileSize + 64 - (position.X)) * 0.5f))
+                                    if (position.Y + HEIGHT > row * Game1.TileSize + 32 - ((col * Game1.TileSize + Game1.TileSize - (position.X)) * 0.5f))
                                     {
-                                        position.Y = row * Game1.TileSize + 32 - ((col * Game1.TileSize + 64 - (position.X)) * 0.5f) - HEIGHT;
+                                        position.Y = row * Game1.TileSize + 32 - ((col * Game1.TileSize + Game1.TileSize - (position.X)) * 0.5f) - HEIGHT;
                                     }
                                 }
                                 else if (game.CurrentLevel.Grid_Collision[row, col] == 7 && gridRect.Intersects(new Rectangle((int)position.X, (int)position.Y + HEIGHT - 20, 2, 20)))
                                 {
-                                    if (position.Y + HEIGHT > row * Game1.TileSize + 64 - ((col * Game1.TileSize + 64 - (position.X)) * 0.5f))
+                                    if (position.Y + HEIGHT > row * Game1.TileSize + Game1.TileSize - ((col * Game1.TileSize + Game1.TileSize - (position.X)) * 0.5f))
                                     {
-                                        position.Y = row * Game1.TileSize + 64 - ((col * Game1.TileSize + 64 - (position.X)) * 0.5f) - HEIGHT;
+                                        position.Y = row * Game1.TileSize + Game1.TileSize - ((col * Game1.TileSize + Game1.TileSize - (position.X)) * 0.5f) - HEIGHT;
                                     }
                                 }
                                 #endregion
@@ -436,7 +436,7 @@ namespace GALVEVEL
                 game.canPressA = false;
                 foreach (Sign sign in game.CurrentLevel.Signs)
                 {
-                    Rectangle signRect = new Rectangle((int)sign.position.X, (int)sign.position.Y, 64, 64);
+                    Rectangle signRect = new Rectangle((int)sign.position.X, (int)sign.position.Y, Game1.TileSize, Game1.TileSize);
                     if (signRect.Intersects(horizr))
                     {
                         game.canPressA = true;
@@ -478,7 +478,7 @@ namespace GALVEVEL
                 {
                     foreach (Sign sign in game.CurrentLevel.Signs)
                     {
-                        Rectangle signRect = new Rectangle((int)sign.position.X, (int)sign.position.Y, 64, 64);
+                        Rectangle signRect = new Rectangle((int)sign.position.X, (int)sign.position.Y, Game1.TileSize, Game1.TileSize);
                         if (signRect.Intersects(horizr))
                         {
                             game.soundBank.PlayCue("button1");
