@@ -54,8 +54,8 @@ namespace GALVEVEL
 
         public void CustomDraw(SpriteBatch spriteBatch)
         {
-            SpriteEffects aa = velocity < 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None;
-            spriteBatch.Draw(spriteSheet, position, new Rectangle(frame * WIDTH, type * HEIGHT, WIDTH, HEIGHT), Color.White, 0, Vector2.Zero, 1f, aa, 1f);
+            SpriteEffects flip = velocity < 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None;
+            spriteBatch.Draw(spriteSheet, position, new Rectangle(frame * WIDTH, type * HEIGHT, WIDTH, HEIGHT), Color.White, 0, Vector2.Zero, 1f, flip, 1f);
         }
     }
 }

@@ -61,7 +61,7 @@ namespace GALVEVEL
             UP = Keys.Up,
             DOWN = Keys.Down,
             DASH = Keys.X,
-            OPEN = Keys.C,
+            ATTACK = Keys.C,
             PAUSE = Keys.P;
 
         public Game1()
@@ -628,7 +628,7 @@ namespace GALVEVEL
 
 
             spriteBatch.Draw(orb, Camera.FinalPosition - new Vector2(620, 340), Color.White);
-            spriteBatch.DrawString(font, ": " + player.spherep.ToString(),Camera.FinalPosition - new Vector2(555, 330), Color.White);
+            spriteBatch.DrawString(font, ": " + player.orbs.ToString(),Camera.FinalPosition - new Vector2(555, 330), Color.White);
             if (canPressA)
             {
                 DrawStringCentered(font, "press Z to read", player.position - new Vector2(-20, 70), Color.White);

@@ -28,7 +28,7 @@ namespace GALVEVEL
         public int masterDirection = 1;
         public bool onGround = false;
 
-        public int spherep = 0;
+        public int orbs = 0;
 
         int MAXhealth = 1000;
         int MAXmana = 1000;
@@ -418,7 +418,7 @@ namespace GALVEVEL
                                 #endregion
                                 else if (game.CurrentLevel.Grid_Collision[row, col] == 8)
                                 {
-                                    spherep++;
+                                    orbs++;
                                     game.CurrentLevel.Grid_Collision[row, col] = 0;
                                     game.soundBank.PlayCue("powerup");
                                 }
@@ -537,7 +537,7 @@ namespace GALVEVEL
 
                 // BEGINNING ATTACKING !!!-C------------------------------------------------------
 
-                if (game.kbs.IsKeyDown(game.OPEN) && game.pkbs.IsKeyUp(game.OPEN))
+                if (game.kbs.IsKeyDown(game.ATTACK) && game.pkbs.IsKeyUp(game.ATTACK))
                 {
                     game.soundBank.PlayCue("attack");
                     game.soundBank.PlayCue("jump");
@@ -569,36 +569,36 @@ namespace GALVEVEL
 
         public void CustomDraw(SpriteBatch spriteBatch)
         {          
-            SpriteEffects aa = SpriteEffects.None;
+            SpriteEffects flip = SpriteEffects.None;
             float sc = 1f;
 
-            if (masterDirection == 0) { aa = SpriteEffects.FlipHorizontally; }
+            if (masterDirection == 0) { flip = SpriteEffects.FlipHorizontally; }
             if (DASHING == true)
             {
                 if (masterDirection == 1)
                 {
-                    spriteBatch.Draw(animations, position - new Vector2(160, 40), new Rectangle(0, 200, 300, 187), Color.White, 0, Vector2.Zero, sc, aa, 1f);
+                    spriteBatch.Draw(animations, position - new Vector2(160, 40), new Rectangle(0, 200, 300, 187), Color.White, 0, Vector2.Zero, sc, flip, 1f);
                 }
                 else
                 {
-                    spriteBatch.Draw(animations, position - new Vector2(100, 40), new Rectangle(0, 200, 300, 187), Color.White, 0, Vector2.Zero, sc, aa, 1f);
+                    spriteBatch.Draw(animations, position - new Vector2(100, 40), new Rectangle(0, 200, 300, 187), Color.White, 0, Vector2.Zero, sc, flip, 1f);
                 }
             }
             else if (hanging == true)
             {
                 if (masterDirection == 0)
-                    spriteBatch.Draw(animations, position - new Vector2(50, 10), new Rectangle(0, 0, 160, 200), Color.White, 0, Vector2.Zero, sc, aa, 1f);
+                    spriteBatch.Draw(animations, position - new Vector2(50, 10), new Rectangle(0, 0, 160, 200), Color.White, 0, Vector2.Zero, sc, flip, 1f);
                 else
-                    spriteBatch.Draw(animations, position - new Vector2(70, 10), new Rectangle(0, 0, 160, 200), Color.White, 0, Vector2.Zero, sc, aa, 1f);
+                    spriteBatch.Draw(animations, position - new Vector2(70, 10), new Rectangle(0, 0, 160, 200), Color.White, 0, Vector2.Zero, sc, flip, 1f);
             }
             else if (attacking) {
                 if (masterDirection == 1)
                 {
-                    spriteBatch.Draw(attack, position - new Vector2(85, 90), new Rectangle(frame * (attack.Width / 4), 0, attack.Width / 4, attack.Height), Color.White, rotation, Vector2.Zero, 0.95f, aa, 1f);
+                    spriteBatch.Draw(attack, position - new Vector2(85, 90), new Rectangle(frame * (attack.Width / 4), 0, attack.Width / 4, attack.Height), Color.White, rotation, Vector2.Zero, 0.95f, flip, 1f);
                 }
                 else
                 {
-                    spriteBatch.Draw(attack, position - new Vector2(60, 90), new Rectangle(frame * (attack.Width / 4), 0, attack.Width / 4, attack.Height), Color.White, rotation, Vector2.Zero, 0.95f, aa, 1f);
+                    spriteBatch.Draw(attack, position - new Vector2(60, 90), new Rectangle(frame * (attack.Width / 4), 0, attack.Width / 4, attack.Height), Color.White, rotation, Vector2.Zero, 0.95f, flip, 1f);
                 }
             }
             else
@@ -609,22 +609,22 @@ namespace GALVEVEL
                     {
                         if (masterDirection == 0)
                         {
-                            spriteBatch.Draw(spriteSheet, position - new Vector2(65, 15), new Rectangle(frame * (spriteSheet.Width / 8), 0, spriteSheet.Width / 8, spriteSheet.Height), Color.White, rotation, Vector2.Zero, sc, aa, 1f);
+                            spriteBatch.Draw(spriteSheet, position - new Vector2(65, 15), new Rectangle(frame * (spriteSheet.Width / 8), 0, spriteSheet.Width / 8, spriteSheet.Height), Color.White, rotation, Vector2.Zero, sc, flip, 1f);
                         }
                         else
                         {
-                            spriteBatch.Draw(spriteSheet, position - new Vector2(105, 15), new Rectangle(frame * (spriteSheet.Width / 8), 0, spriteSheet.Width / 8, spriteSheet.Height), Color.White, rotation, Vector2.Zero, sc, aa, 1f);
+                            spriteBatch.Draw(spriteSheet, position - new Vector2(105, 15), new Rectangle(frame * (spriteSheet.Width / 8), 0, spriteSheet.Width / 8, spriteSheet.Height), Color.White, rotation, Vector2.Zero, sc, flip, 1f);
                         }
                     }
                     else
                     {
                         if (masterDirection == 1)
                         {
-                            spriteBatch.Draw(attack, position - new Vector2(85, 90), new Rectangle(2, 0, attack.Width / 4, attack.Height), Color.White, rotation, Vector2.Zero, 0.95f, aa, 1f);
+                            spriteBatch.Draw(attack, position - new Vector2(85, 90), new Rectangle(2, 0, attack.Width / 4, attack.Height), Color.White, rotation, Vector2.Zero, 0.95f, flip, 1f);
                         }
                         else
                         {
-                            spriteBatch.Draw(attack, position - new Vector2(60, 90), new Rectangle(2, 0, attack.Width / 4, attack.Height), Color.White, rotation, Vector2.Zero, 0.95f, aa, 1f);
+                            spriteBatch.Draw(attack, position - new Vector2(60, 90), new Rectangle(2, 0, attack.Width / 4, attack.Height), Color.White, rotation, Vector2.Zero, 0.95f, flip, 1f);
                         }
                     }
                 }
@@ -634,22 +634,22 @@ namespace GALVEVEL
                     {
                         if (velocity.Y < -10)
                         {
-                            spriteBatch.Draw(animations, position - new Vector2(60, 40), new Rectangle(300, 0, 190, 200), Color.White, 0, Vector2.Zero, sc, aa, 1f);
+                            spriteBatch.Draw(animations, position - new Vector2(60, 40), new Rectangle(300, 0, 190, 200), Color.White, 0, Vector2.Zero, sc, flip, 1f);
                         }
                         else
                         {
-                            spriteBatch.Draw(animations, position - new Vector2(60, 40), new Rectangle(490, 0, 200, 200), Color.White, 0, Vector2.Zero, sc, aa, 1f);
+                            spriteBatch.Draw(animations, position - new Vector2(60, 40), new Rectangle(490, 0, 200, 200), Color.White, 0, Vector2.Zero, sc, flip, 1f);
                         }
                     }
                     else
                     {
                         if (velocity.Y < -10)
                         {
-                            spriteBatch.Draw(animations, position - new Vector2(100, 40), new Rectangle(300, 0, 190, 200), Color.White, 0, Vector2.Zero, sc, aa, 1f);
+                            spriteBatch.Draw(animations, position - new Vector2(100, 40), new Rectangle(300, 0, 190, 200), Color.White, 0, Vector2.Zero, sc, flip, 1f);
                         }
                         else
                         {
-                            spriteBatch.Draw(animations, position - new Vector2(100, 40), new Rectangle(490, 0, 200, 200), Color.White, 0, Vector2.Zero, sc, aa, 1f);
+                            spriteBatch.Draw(animations, position - new Vector2(100, 40), new Rectangle(490, 0, 200, 200), Color.White, 0, Vector2.Zero, sc, flip, 1f);
                         }
                     }
                 }

@@ -161,10 +161,10 @@ namespace GALVEVEL.Tests
         public void Touching_an_orb_counts_it_and_clears_its_cell() => fixture.Run(() =>
         {
             Play<Level1>(new Vector2(10 * 64, 2176));
-            int orbs = player.spherep;
+            int orbsBefore = player.orbs;
             for (int i = 0; i < 20; i++)
                 fixture.Press(Keys.Right);
-            Assert.Equal(orbs + 1, player.spherep);
+            Assert.Equal(orbsBefore + 1, player.orbs);
             Assert.Equal(0, game.CurrentLevel.Grid_Collision[35, 11]);
         });
 
