@@ -272,7 +272,7 @@ namespace GALVEVEL
                 DepthStencilState.None,   // depth and stencil buffers state
                 RasterizerState.CullCounterClockwise, // culling and fill mode
                 null, // effect : ordinary 3d effctes like fog/lighting
-                Game1.Camera.getTransformation() //matrix with camera2davm transformations
+                Game1.Camera.getTransformation() //matrix with the Camera2D transformation
                 );
 
             // calculations for drawing the bg, which goes from deep behind to close behind the fg tiles (but doesn't necessarily contain
